@@ -39,7 +39,7 @@ namespace EvreTix.Reflection
             {
                 if (type.BaseType.Name.ToUpper() != "OBJECT" && type.BaseType.Name.ToUpper() != "VALUETYPE")
                 {
-                    return GetValue(type.BaseType, obj, method);
+                    return GetValue(type.BaseType, obj, method, parameters);
                 }
                 else
                 {
@@ -121,7 +121,7 @@ namespace EvreTix.Reflection
             {
                 if (type.BaseType.Name.ToUpper() != "OBJECT" && type.BaseType.Name.ToUpper() != "VALUETYPE")
                 {
-                    return SetValue(type.BaseType, obj, method, GetValidArgs(methodinfo,parameters).ToArray());
+                    return SetValue(type.BaseType, obj, method, parameters);
                 }
                 else
                 {
@@ -132,7 +132,7 @@ namespace EvreTix.Reflection
             {
                 try
                 {
-                    methodinfo.Invoke(obj, parameters);
+                    methodinfo.Invoke(obj, GetValidArgs(methodinfo, parameters).ToArray());
                     return true;
                 }
                 catch

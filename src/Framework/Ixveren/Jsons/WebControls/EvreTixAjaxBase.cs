@@ -179,7 +179,7 @@ namespace EvreTix.Framework.Ixveren.Jsons.WebControls
             }
             else
             {
-                callbackRef = cs.GetCallbackEventReference(this, default_inner_arg, jsMethodname + default_callback, this.GetDefaultCallbackFunction(jsMethodname));
+                callbackRef = cs.GetCallbackEventReference(this, default_inner_arg, this.GetDefaultCallbackFunction(jsMethodname), null);
 
             }
 
