@@ -32,6 +32,11 @@ namespace EvreTix.Tests
             public void Clear()
             {
             }
+
+            public string Describe(DayOfWeek day, object note)
+            {
+                return day + " " + note;
+            }
         }
 
         [Fact]
@@ -48,6 +53,8 @@ namespace EvreTix.Tests
 
             Assert.Equal(5, MethodReflector.GetValue(typeof(Sample), sample, "Add", "2", "3"));
             Assert.Equal(8, MethodReflector.GetValue(typeof(Sample), sample, "Twice", "4"));
+            //an enum and an object parameter take the argument as it is
+            Assert.Equal("Friday x", MethodReflector.GetValue(typeof(Sample), sample, "Describe", DayOfWeek.Friday, "x"));
             Assert.True(MethodReflector.SetValue(sample, "Note", "4"));
             Assert.Equal(4, sample.Noted);
         }

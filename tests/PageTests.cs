@@ -11,10 +11,10 @@ namespace EvreTix.Tests
         {
             string page = this.host.Get("Default.aspx", "");
 
-            Assert.Contains("function Add(a,b){var inner_arg='Add;'+a+';'+b;", page);
+            Assert.Contains("function Add(a,b){var inner_arg='Add'+';'+encodeURIComponent(a)+';'+encodeURIComponent(b);", page);
             Assert.Contains("WebForm_DoCallback('ajax',inner_arg,AddCallback,", page);
-            Assert.Contains("function Greet(name){var inner_arg='Greet;'+name;", page);
-            Assert.Contains("function Recall(){var inner_arg='Recall;';", page);
+            Assert.Contains("function Greet(name){var inner_arg='Greet'+';'+encodeURIComponent(name);", page);
+            Assert.Contains("function Recall(){var inner_arg='Recall';", page);
             //a void method calls the default callback, so that the page needs none
             Assert.Contains("WebForm_DoCallback('ajax',inner_arg,function RememberCallback(inner_arg){},null,", page);
             //methods that Page has: listed, and not listed
@@ -26,6 +26,9 @@ namespace EvreTix.Tests
         public void CallbackAnswersResult()
         {
             Assert.Equal("0|5", this.host.Callback("Add;2;3"));
+            //an empty or encoded ';'-holding argument keeps its place
+            Assert.Equal("0|Hello, ", this.host.Callback("Greet;"));
+            Assert.Equal("0|Hello, a;b", this.host.Callback("Greet;a%3Bb"));
         }
 
         [Fact]

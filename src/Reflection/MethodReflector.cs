@@ -69,7 +69,7 @@ namespace EvreTix.Reflection
             }
             foreach (ParameterInfo p in info.GetParameters())
             {
-                object value = null;
+                object value = parameters[index];
                 if (ReflectHelper.Instance.IsBaseClass(p.ParameterType) && !EvreTix.Tools.ParserHelper.TryParse(p.ParameterType, parameters[index],out value))
                 {                        
                     throw new Exception("cannot transform the input value to method. need type = " + p.ParameterType.Name);

@@ -32,7 +32,7 @@ namespace EvreTix.Reflection
             }
             else
             {
-                if (type.BaseType.Name.ToUpper() != "OBJECT" && type.BaseType.Name.ToUpper() != "VALUETYPE")
+                if (type.BaseType != null && type.BaseType.Name.ToUpper() != "OBJECT" && type.BaseType.Name.ToUpper() != "VALUETYPE")
                 {
                     return false;
                 }

@@ -151,7 +151,7 @@ namespace EvreTix.Framework.Ixveren.Jsons.WebControls
             }
             else
             {
-                string[] strings = eventArgument.Split(new char[]{';'},StringSplitOptions.RemoveEmptyEntries);
+                string[] strings = eventArgument.Split(';');
                 if (strings.Length < 2)
                 {
                     return null;
@@ -161,7 +161,7 @@ namespace EvreTix.Framework.Ixveren.Jsons.WebControls
                     List<string> list = new List<string>();
                     for (int i = 1; i < strings.Length; i++)
                     {
-                        list.Add(strings[i]);
+                        list.Add(Uri.UnescapeDataString(strings[i]));
                     }
 
                     return list.ToArray();
@@ -222,8 +222,8 @@ namespace EvreTix.Framework.Ixveren.Jsons.WebControls
 
 
             //var inner_arg='methodname' + parameter1 +parameter2 etc.
-            // '+partameter1+'   +parameter2 ends by ";".
-            sb.AppendFormat("var {0}='{1};'{2};", default_inner_arg, method,this.ArrayToJsString(args));
+            // each parameter is encoded and follows a ";".
+            sb.AppendFormat("var {0}='{1}'{2};", default_inner_arg, method,this.ArrayToJsString(args));
 
             //Callback;
             sb.AppendFormat("{0};", callbackreference);
@@ -234,7 +234,7 @@ namespace EvreTix.Framework.Ixveren.Jsons.WebControls
         }
 
 
-        //args string= {"x","y"}, will result = +x+';'+y 
+        //args string= {"x","y"}, will result = +';'+encodeURIComponent(x)+';'+encodeURIComponent(y) 
         private string ArrayToJsString(params string[] args)
         {
             if (args == null)
@@ -250,7 +250,7 @@ namespace EvreTix.Framework.Ixveren.Jsons.WebControls
                 StringBuilder sb = new StringBuilder();
                 foreach (string str in args)
                 {
-                    sb.Append("+" + str + "+';'");
+                    sb.Append("+encodeURIComponent(" + str + ")+';'");
                 }
 
                 if (sb.Length > 0)
@@ -258,7 +258,7 @@ namespace EvreTix.Framework.Ixveren.Jsons.WebControls
                     sb.Remove(sb.Length - 4, 4);
                 }
 
-                return sb.ToString();
+                return "+';'" + sb.ToString();
             }
         }
 
