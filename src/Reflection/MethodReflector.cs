@@ -32,8 +32,7 @@ namespace EvreTix.Reflection
 
 
             //obtain method from type
-            Type sent = type;
-            MethodInfo methodinfo = sent.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            MethodInfo methodinfo = type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             
             if (methodinfo == null)
             {
@@ -52,9 +51,7 @@ namespace EvreTix.Reflection
                 List<object> args = GetValidArgs(methodinfo, parameters);
 
 
-                object invokeResult = methodinfo.Invoke(obj, args.ToArray());
-
-                return invokeResult;
+                return methodinfo.Invoke(obj, args.ToArray());
             }
         }
 
@@ -114,8 +111,7 @@ namespace EvreTix.Reflection
             }
 
             //obtain method from type
-            Type sent = type;
-            MethodInfo methodinfo = sent.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            MethodInfo methodinfo = type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
                       
             if (methodinfo == null)
             {
@@ -221,8 +217,7 @@ namespace EvreTix.Reflection
                 throw new Exception(string.Format("missing method {0} for type {1}.", method, type));
             }
 
-            Type sent = type;
-            MethodInfo methodinfo = sent.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            MethodInfo methodinfo = type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
             
             if (methodinfo == null)
             {

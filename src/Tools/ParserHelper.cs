@@ -16,7 +16,7 @@ namespace EvreTix.Tools
             return true;
         }
 
-        public static bool TryParse(Type parsetype, object input, out object result)
+        public static bool TryParse(Type type, object input, out object result)
         {
             result = null;
             if (input == null)
@@ -24,7 +24,6 @@ namespace EvreTix.Tools
                 return false;
             }
 
-            Type type = parsetype;
             if (typeof(int).Equals(type))
             {
                 int value = int.MinValue;
