@@ -41,13 +41,12 @@ namespace EvreTix.Framework.Ixveren.Jsons.WebControls
                 {
                     continue;
                 }
-                {
-                    bool hasreturn = MethodReflector.HasReturn(type, method);
-                    
-                    string jsmethod = this.GetJsScript(method, this.GetCallbackReference(current, method, hasreturn), MethodReflector.GetArgs(type, method).ToArray());
 
-                    current.RegisterClientScriptBlock(this.GetType(), Guid.NewGuid().ToString(), jsmethod, true);
-                }
+                bool hasreturn = MethodReflector.HasReturn(type, method);
+                
+                string jsmethod = this.GetJsScript(method, this.GetCallbackReference(current, method, hasreturn), MethodReflector.GetArgs(type, method).ToArray());
+
+                current.RegisterClientScriptBlock(this.GetType(), Guid.NewGuid().ToString(), jsmethod, true);
             }
 
 
