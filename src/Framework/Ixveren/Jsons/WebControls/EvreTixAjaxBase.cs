@@ -249,15 +249,10 @@ namespace EvreTix.Framework.Ixveren.Jsons.WebControls
                 StringBuilder sb = new StringBuilder();
                 foreach (string str in args)
                 {
-                    sb.Append("+encodeURIComponent(" + str + ")+';'");
+                    sb.Append("+';'+encodeURIComponent(" + str + ")");
                 }
 
-                if (sb.Length > 0)
-                {
-                    sb.Remove(sb.Length - 4, 4);
-                }
-
-                return "+';'" + sb.ToString();
+                return sb.ToString();
             }
         }
 
